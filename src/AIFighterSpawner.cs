@@ -274,7 +274,7 @@ public class AIFighterSpawner : MonoBehaviour
                 aiFighterCenterControlSystem.patrolMode = patrolMode;
                 // Every branch sets the same tracker and area fields, so no mode keeps values left
                 // on the object from a different setup.
-                if (patrolMode == AIPatrolMode.RouteSystem)
+                if (patrolMode == AIPatrolMode.OnRoute)
                 {
                     var routeProgressTracker = spawnedAIFighter.GetComponent<RouteProgressTracker>();
                     routeProgressTracker.route = route;

@@ -267,13 +267,13 @@ public partial class FighterMachineGunSystem : MonoBehaviour
                 Quaternion rotation = openFirePoint.rotation;
 
                 // 实例化 射击特效
-                PoolItem openFire = m_OpenFireEffectPool.SpawnGameObjectPoolItem(pos, rotation);
+                GameObject openFire = m_OpenFireEffectPool.SpawnGameObjectPoolItem(pos, rotation);
                 // Parenting the muzzle effect keeps it attached to the moving fire point.
                 openFire.transform.SetParent(openFirePoint);
 
 
                 // 实例化子弹
-                PoolItem bulletPrefab = m_BulletPool.SpawnGameObjectPoolItem(pos, rotation);
+                GameObject bulletPrefab = m_BulletPool.SpawnGameObjectPoolItem(pos, rotation);
 
 
                 // 调用子弹的开火函数

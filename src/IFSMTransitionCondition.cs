@@ -1,0 +1,7 @@
+/// <summary>
+/// A transition of FiniteStateMachine is taken when its condition holds.
+/// </summary>
+public interface IFSMTransitionCondition
+{
+    bool CheckCondition();
+}
