@@ -89,7 +89,7 @@ commands, one a line ('#' starts a comment):
             case "hold":
             case "release":
             case "tap":
-                if (words.Length != 2 || !Enum.TryParse(words[1], true, out KeyCode key) || key == KeyCode.None)
+                if (words.Length != 2 || !Enum.TryParse(words[1], true, out KeyCode key) || !Enum.IsDefined(key) || key == KeyCode.None)
                     return "unknown key: " + string.Join(" ", words.Skip(1));
                 Input.SetKey(key, verb != "release");
                 if (verb == "tap")
@@ -171,8 +171,10 @@ commands, one a line ('#' starts a comment):
         FighterMissileSystem missiles = scene.MissileSystem;
         s.AppendFormat("  t={0:F2}s jet {1} speed {2:F0} km/h life {3}/{4} view {5}{6}\n", Time.time, scene.Player.transform.position,
             scene.Flight.CurrentFlightSpeed, scene.Life.LifeCurrent, scene.Life.lifeMax, View(scene), Time.timeScale == 0f ? " PAUSED" : "");
-        s.AppendFormat("  gun bullets {0} heat bar {1:F2} crosshair {2} overheat warning {3} | missiles {4} {5} / {6} {7} aim {8}",
-            gun.bulletNumText.text, gun.heatImage.fillAmount, OnOff(gun.fireGunPanel.gameObject), OnOff(gun.overheatWarningText.gameObject),
+        bool overheated = gun.fireGunPanel.gameObject.activeInHierarchy && gun.crossHairImage.color.Equals(gun.crossHairImageOverheatColor);
+        s.AppendFormat("  gun bullets {0} heat bar {1:F2} crosshair {2}{3} | missiles {4} {5} / {6} {7} aim {8}",
+            gun.bulletNumText.text, gun.heatImage.fillAmount, OnOff(gun.fireGunPanel.gameObject),
+            overheated ? " OVERHEATED, warning " + OnOff(gun.overheatWarningText.gameObject) : "",
             missiles.generalMissileNumText.text, missiles.generalMissileUIPanel.activeSelf ? "[MSL]" : "MSL",
             missiles.specialMissileNumText.text, missiles.specialMissileUIPanel.activeSelf ? "[AAM]" : "AAM", missiles.CurrentAimMode);
         if (missiles.singleTargetStateInfo == null)
