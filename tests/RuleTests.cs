@@ -32,7 +32,7 @@ public class StateMachineRuleTests
         foreach (FSMState s in new FSMState[] { patrol, chase, evade, die })
             machine.AddState(s);
         machine.CreateFSMStateToAnotherFSMStateTransition(patrol, chase, toChase);
-        machine.CreateAnyFSMStateToFSMStateTransition(evade, new FSMState[] { die }, toEvade);
+        machine.CreateAnyFSMStateToFSMStateTransition(evade, new FSMState[] { chase, die }, toEvade);
         machine.CreateAnyFSMStateToFSMStateTransition(die, toDie);
         machine.SetDefaultState(patrol);
         machine.SetEndState(die, exitDie);
@@ -40,13 +40,17 @@ public class StateMachineRuleTests
         machine.OnUpdate();
         Assert.Equal(new[] { "enter patrol", "update patrol" }, log);
 
-        log.Clear();
-        toChase.Value = toEvade.Value = true;
+        toChase.Value = true;
         machine.OnUpdate();
-        Assert.Equal(new[] { "exit patrol", "enter evade", "update evade" }, log);
-        log.Clear();
+        toEvade.Value = true;
         machine.OnUpdate();
-        Assert.Equal(new[] { "update evade" }, log);
+        Assert.Equal(new[] { "exit patrol", "enter chase", "update chase", "update chase" }, log.Skip(2));
+
+        log.Clear();
+        machine.OnRestart();
+        machine.OnUpdate();
+        machine.OnUpdate();
+        Assert.Equal(new[] { "exit chase", "enter patrol", "exit patrol", "enter evade", "update evade", "update evade" }, log);
 
         log.Clear();
         toDie.Value = true;
@@ -59,10 +63,6 @@ public class StateMachineRuleTests
         exitDie.Value = true;
         machine.OnUpdate();
         Assert.Equal(new[] { "exit die", "enter patrol", "update patrol" }, log);
-        log.Clear();
-        toEvade.Value = toDie.Value = false;
-        machine.OnRestart();
-        Assert.Equal(new[] { "exit patrol", "enter patrol" }, log);
     }
 }
 
