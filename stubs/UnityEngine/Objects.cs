@@ -218,7 +218,7 @@ namespace UnityEngine
             }
         }
 
-        public bool isActiveAndEnabled { get { return m_Enabled && gameObject.activeInHierarchy; } }
+        internal bool isActiveAndEnabled { get { return m_Enabled && gameObject.activeInHierarchy; } }
 
         internal override bool IsEnabledSelf { get { return m_Enabled; } }
     }
@@ -240,8 +240,6 @@ namespace UnityEngine
         private static readonly Dictionary<(Type, string), MethodInfo> s_Messages = new Dictionary<(Type, string), MethodInfo>();
         private static double s_FixedAccumulator;
         private static bool s_InFrame;
-
-        public static int frameCount { get; private set; }
 
         internal static bool InFrame { get { return s_InFrame; } }
 
@@ -270,7 +268,6 @@ namespace UnityEngine
         public static void Step(float deltaTime)
         {
             s_InFrame = true;
-            frameCount++;
             Input.BeginFrame();
             FlushStarts();
 

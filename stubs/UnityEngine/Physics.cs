@@ -21,7 +21,7 @@ namespace UnityEngine
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
         public bool isTrigger { get { return m_IsTrigger; } set { m_IsTrigger = value; } }
 
-        public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
+        internal Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
 
         internal bool IsQueryable { get { return m_Enabled && !m_Destroyed && gameObject.activeInHierarchy; } }
 
@@ -172,7 +172,6 @@ namespace UnityEngine
     public class Collision
     {
         public GameObject gameObject { get; internal set; }
-        public Collider collider { get; internal set; }
         public ContactPoint[] contacts { get; internal set; }
     }
 
@@ -274,7 +273,7 @@ namespace UnityEngine
 
         private static void SendCollision(Collider self, Collider other, Vector3 contact)
         {
-            Collision collision = new Collision { gameObject = other.gameObject, collider = other, contacts = new[] { new ContactPoint { point = contact } } };
+            Collision collision = new Collision { gameObject = other.gameObject, contacts = new[] { new ContactPoint { point = contact } } };
             List<GameObject> receivers = new List<GameObject> { self.gameObject };
             Rigidbody body = self.attachedRigidbody;
             if (body != null && body.gameObject != self.gameObject)

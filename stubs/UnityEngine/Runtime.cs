@@ -22,7 +22,7 @@ namespace UnityEngine
         /// <summary>Inside FixedUpdate this is fixedDeltaTime.</summary>
         public static float deltaTime { get { return s_InFixedStep ? fixedDeltaTime : s_DeltaTime; } }
 
-        public static float unscaledTime { get; private set; }
+        internal static float unscaledTime { get; private set; }
 
         internal static void BeginFixedStep()
         {
