@@ -63,23 +63,25 @@ public class BattleScene
     private readonly List<GameObject> m_Roots = new List<GameObject>();
     private Transform m_Prefabs;
     private Transform m_CameraRig;
+    private PoolItem m_MuzzleFlash;
     private Sprite m_Sprite = new Sprite();
 
     private BattleScene(BattleOptions options)
     {
-        m_Prefabs = Root("Prefabs").transform;
+        GameObject prefabs = new GameObject("Prefabs");
+        prefabs.SetActive(false);
+        m_Prefabs = prefabs.transform;
         BuildPrefabs();
         GameObject poolManager = Root("PoolManager");
         poolManager.AddComponent<PoolManager>().poolItemInfoList.Add(new PoolManager.PoolItemInfo { poolItem = AIFighterPrefab, initNum = 3 });
         BuildCamera();
-        Canvas = Ui("HUDCanvas", null, new Vector2(Screen.width / 2f, Screen.height / 2f), new Vector2(Screen.width, Screen.height));
+        Canvas = Ui("HUDCanvas", null, new Vector2(Screen.width / 2f, Screen.height / 2f), new Vector2(Screen.width, Screen.height), false);
         m_Roots.Add(Canvas.gameObject);
-        Canvas.gameObject.SetActive(false);
         BuildEnvironment();
         BuildMission();
         BuildPlayer(options);
         BuildSpawners();
-        foreach (GameObject root in m_Roots.Where(r => r.transform != m_Prefabs))
+        foreach (GameObject root in m_Roots)
             root.SetActive(true);
     }
 
@@ -184,6 +186,7 @@ public class BattleScene
     private void BuildPrefabs()
     {
         PoolItem impact = EffectPrefab("Impact", 0.3f);
+        m_MuzzleFlash = EffectPrefab("MuzzleFlash", 0.1f);
         ExplosionPrefab = EffectPrefab("Explosion", 1f);
 
         GameObject bullet = Prefab("Bullet", BulletLayer);
@@ -270,7 +273,7 @@ public class BattleScene
         {
             g.openFirePoints = new[] { gun };
             g.bulletPrefab = BulletPrefab;
-            g.openFireEffect = ExplosionPrefab;
+            g.openFireEffect = m_MuzzleFlash;
             g.openFireAudio = Clip("AIGun", 0.5f);
         });
         With<AIFighterMissileSystem>(go, m =>
@@ -422,7 +425,7 @@ public class BattleScene
         {
             g.openFirePoint = gunPoint;
             g.bulletPrefab = BulletPrefab;
-            g.openFireEffect = ExplosionPrefab;
+            g.openFireEffect = m_MuzzleFlash;
             g.openFireAudio = Clip("Gun", 0.5f);
             g.heatingSpeed = 6f;
             RectTransform panel = Ui("FireGunPanel", hud, Vector2.zero, new Vector2(200f, 200f), false);
