@@ -51,6 +51,7 @@ commands, one a line ('#' starts a comment):
         BattleScene.Load(options);
         Console.WriteLine("Battle scene loaded: {0}, {1} input, seed {2}", options.fighter, options.mobile ? "touch" : "keyboard", seed);
         TextReader reader = file != null ? new StreamReader(file) : Console.In;
+        BattleScene printedScene = BattleScene.Current;
         int printedEvents = 0;
         string line;
         while ((line = reader.ReadLine()) != null)
@@ -61,9 +62,12 @@ commands, one a line ('#' starts a comment):
             Console.WriteLine("> " + line);
             string error = Execute(line.Split(' ', StringSplitOptions.RemoveEmptyEntries), (scene, e) =>
             {
-                // Events of a reloaded scene start from an empty list.
-                if (e.Count < printedEvents)
+                // A reloaded scene starts its own list of events.
+                if (scene != printedScene)
+                {
+                    printedScene = scene;
                     printedEvents = 0;
+                }
                 for (; printedEvents < e.Count; printedEvents++)
                     Console.WriteLine("  event " + e[printedEvents]);
             });
