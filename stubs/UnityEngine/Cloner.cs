@@ -58,24 +58,16 @@ namespace UnityEngine
             foreach (FieldInfo f in SerializedFields(target.GetType()))
             {
                 Type type = f.FieldType;
-                object value = f.GetValue(target);
-                if (value != null || typeof(Object).IsAssignableFrom(type) || typeof(Delegate).IsAssignableFrom(type))
-                {
-                    if (value != null && type.IsClass && !type.IsArray && type != typeof(string) && !typeof(Object).IsAssignableFrom(type) && !typeof(Delegate).IsAssignableFrom(type) && !(value is IList))
-                        FillSerializedDefaults(value, depth + 1);
+                if (type.IsValueType || typeof(Object).IsAssignableFrom(type) || typeof(Delegate).IsAssignableFrom(type))
                     continue;
-                }
-                if (type.IsArray)
-                    f.SetValue(target, Array.CreateInstance(type.GetElementType(), 0));
-                else if (type == typeof(string))
-                    f.SetValue(target, "");
-                else if (type.IsClass)
+                object value = f.GetValue(target);
+                if (value == null)
                 {
-                    object created = NewInstance(type);
-                    if (!(created is IList))
-                        FillSerializedDefaults(created, depth + 1);
-                    f.SetValue(target, created);
+                    value = type.IsArray ? Array.CreateInstance(type.GetElementType(), 0) : type == typeof(string) ? "" : NewInstance(type);
+                    f.SetValue(target, value);
                 }
+                if (!(value is string) && !(value is IList))
+                    FillSerializedDefaults(value, depth + 1);
             }
         }
 

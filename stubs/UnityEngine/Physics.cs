@@ -234,33 +234,26 @@ namespace UnityEngine
             DetectCollisions();
         }
 
-        private static bool Solid(Collider c, out Rigidbody body)
-        {
-            body = c.attachedRigidbody;
-            return !c.isTrigger && (body == null || body.detectCollisions);
-        }
-
         private static void DetectCollisions()
         {
-            List<Collider> colliders = AllColliders();
+            // Solid colliders with the body each belongs to, worked out once per step.
+            List<(Collider, Rigidbody)> solids = AllColliders().Select(c => (c, c.attachedRigidbody))
+                .Where(s => !s.Item1.isTrigger && (s.Item2 == null || s.Item2.detectCollisions)).ToList();
             HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
             List<(Collider, Collider, Vector3)> entered = new List<(Collider, Collider, Vector3)>();
-            for (int i = 0; i < colliders.Count; i++)
+            for (int i = 0; i < solids.Count; i++)
             {
-                if (!Solid(colliders[i], out Rigidbody bodyA))
-                    continue;
-                for (int j = i + 1; j < colliders.Count; j++)
+                (Collider a, Rigidbody bodyA) = solids[i];
+                for (int j = i + 1; j < solids.Count; j++)
                 {
-                    if (!Solid(colliders[j], out Rigidbody bodyB))
-                        continue;
+                    (Collider b, Rigidbody bodyB) = solids[j];
                     if ((bodyA == null && bodyB == null) || (bodyA != null && bodyA == bodyB))
                         continue;
-                    if (!Overlap(colliders[i], colliders[j], out Vector3 contact))
+                    if (!Overlap(a, b, out Vector3 contact))
                         continue;
-                    (Collider, Collider) pair = (colliders[i], colliders[j]);
-                    touching.Add(pair);
-                    if (!s_Touching.Contains(pair))
-                        entered.Add((colliders[i], colliders[j], contact));
+                    touching.Add((a, b));
+                    if (!s_Touching.Contains((a, b)))
+                        entered.Add((a, b, contact));
                 }
             }
             s_Touching = touching;
