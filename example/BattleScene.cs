@@ -15,6 +15,7 @@ public class BattleOptions
 {
     public FighterModel fighter = FighterModel.F22;
     public bool mobile;
+    public bool animatedLaunch;
 }
 
 public class BattleScene
@@ -377,6 +378,7 @@ public class BattleScene
         GameObject model = Child(t, "Model");
         Type animationType = options.fighter == FighterModel.F18 ? typeof(F18AnimationSystem) : options.fighter == FighterModel.F35 ? typeof(F35AnimationSystem) : typeof(F22AnimationSystem);
         Animation = (FighterAnimationSystem)model.AddComponent(animationType);
+        Animation.animationEventLaunchMissile = options.animatedLaunch;
         // Each moving part named in the animation system gets its own child.
         foreach (FieldInfo f in animationType.GetFields())
         {

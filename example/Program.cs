@@ -12,7 +12,7 @@ public static class Program
 {
     public const float FrameTime = 1f / 60f;
 
-    private const string Usage = @"usage: Example [--fighter F18|F22|F35] [--mobile] [--seed N] [commands-file]
+    private const string Usage = @"usage: Example [--fighter F18|F22|F35] [--mobile] [--animated-launch] [--seed N] [commands-file]
 commands, one a line ('#' starts a comment):
   hold KEY | release KEY | tap KEY      a key by its KeyCode name (W, S, A, D, LeftShift, Space, E, Q, V, R)
   mouse DX DY                           mouse travel during the next frame
@@ -36,6 +36,8 @@ commands, one a line ('#' starts a comment):
             }
             else if (args[i] == "--mobile")
                 options.mobile = true;
+            else if (args[i] == "--animated-launch")
+                options.animatedLaunch = true;
             else if (args[i] == "--seed" && i + 1 < args.Length && int.TryParse(args[i + 1], out seed))
                 i++;
             else if (!args[i].StartsWith("--") && i == args.Length - 1)

@@ -19,11 +19,11 @@ public sealed class Battle : IDisposable
 
     /// <summary>Without mission the intro never ends, so the spawners stay off and only the enemies
     /// a test places fly.</summary>
-    public Battle(FighterModel fighter = FighterModel.F22, bool mobile = false, bool mission = false)
+    public Battle(FighterModel fighter = FighterModel.F22, bool mobile = false, bool mission = false, bool animatedLaunch = false)
     {
         UnityEngine.Random.InitState(7);
         Time.timeScale = 1f;
-        Scene = BattleScene.Load(new BattleOptions { fighter = fighter, mobile = mobile });
+        Scene = BattleScene.Load(new BattleOptions { fighter = fighter, mobile = mobile, animatedLaunch = animatedLaunch });
         Scene.Mission.describeMission = mission;
     }
 

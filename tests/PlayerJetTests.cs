@@ -170,9 +170,8 @@ public class MissileTests
     [Fact]
     public void WithAnimationEventsTheDoorAndLaunchesRunThroughTheAnimator()
     {
-        using Battle battle = new Battle();
+        using Battle battle = new Battle(animatedLaunch: true);
         FighterMissileSystem missiles = battle.Scene.MissileSystem;
-        battle.Scene.Animation.animationEventLaunchMissile = true;
         battle.Run(0.1f);
         battle.Do("tap Space");
         Assert.Equal("20", missiles.generalMissileNumText.text);
