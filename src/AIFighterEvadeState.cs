@@ -58,8 +58,8 @@ public class AIFighterEvadeState : AIFighterFSMState
                 right = -1.0f;
             }
             // The point lies 10 units away, along a direction about 5.7° off the nose toward the
-            // sideways axis. The sign scales the whole offset.
-            pos = m_AIFighterFlightSystem.transform.position + right * DirectionDistance * (m_AIFighterFlightSystem.transform.forward * DirectionDistance + Vector3.Cross(m_AIFighterFlightSystem.transform.forward, Vector3.up)).normalized;
+            // sideways axis. The sign picks the side.
+            pos = m_AIFighterFlightSystem.transform.position + DirectionDistance * (m_AIFighterFlightSystem.transform.forward * DirectionDistance + right * Vector3.Cross(m_AIFighterFlightSystem.transform.forward, Vector3.up)).normalized;
             m_AIFighterFlightSystem.FlightSystemInterface(1.0f, 1.0f, 1.0f, 1.0f, pos);
         }
         else

@@ -38,14 +38,20 @@ public class AIFighterPatrolState : AIFighterFSMState
         {
             m_RouteProgressTracker.IsActive = false;
             m_RandomPosition_Lock = false;
-            m_TargetPosition = RandomPosition_OnValidBattleAreaEdge();
+            if (m_EnvironmentAreaSettings != null)
+            {
+                m_TargetPosition = RandomPosition_OnValidBattleAreaEdge();
+            }
         }
         // spawner
         else
         {
             m_RouteProgressTracker.IsActive = false;
             m_RandomPosition_Lock = false;
-            m_TargetPosition = RandomPosition_AroundSpawner();
+            if (m_AIFighterSpawner != null)
+            {
+                m_TargetPosition = RandomPosition_AroundSpawner();
+            }
         }
     }
 
@@ -173,7 +179,7 @@ public class AIFighterPatrolState : AIFighterFSMState
         float localPosX = valueX * directionX;
         float localPosZ = valueZ * directionZ;
 
-        // Altitude is the spawner's height, or 2000 without a spawner.
+        // Altitude above the settings object is the spawner's height, or 2000 without a spawner.
         float localPosYByDefault = k_DefaultPatrolAltitude;
         if (m_AIFighterSpawner != null)
         {
@@ -184,7 +190,7 @@ public class AIFighterPatrolState : AIFighterFSMState
         Vector3 targetPos = new Vector3(localPosX, localPosYByDefault, localPosZ);
 
 
-        return targetPos;
+        return localToWorldMatrix.MultiplyPoint(targetPos);
     }
 
 

@@ -28,6 +28,7 @@ public class Bullet : PoolItem
 
     private GameObject m_Owner;
     private Rigidbody m_Rigidbody;
+    private LayerMask m_CollisionDetectLayer;
 
     private Vector3[] m_PreviousPositionArray;
     private float m_LaunchTime;
@@ -39,6 +40,8 @@ public class Bullet : PoolItem
         m_Rigidbody = GetComponent<Rigidbody>();
         //Turn off collision detection
         m_Rigidbody.detectCollisions = false;
+        // The configured mask, which each shot's cleanup puts back.
+        m_CollisionDetectLayer = collisionDetectLayer;
         // With no detection points the transform position is tracked instead, so one slot is
         // enough.
         if (collisionDetectPoints.Length > 0)
@@ -217,9 +220,8 @@ public class Bullet : PoolItem
             return;
         m_DestroyLock = true;
 
-        // Re-adds the two layers OpenFire removed before the bullet returns to the pool.
-        collisionDetectLayer |= 1 << m_Owner.gameObject.layer;
-        collisionDetectLayer |= 1 << gameObject.layer;
+        // Puts back the configured mask that OpenFire narrowed before the bullet returns to the pool.
+        collisionDetectLayer = m_CollisionDetectLayer;
         m_Owner = null;
 
         Recycle();

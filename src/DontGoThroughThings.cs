@@ -31,7 +31,7 @@ public class DontGoThroughThings : MonoBehaviour
         Vector3 direction = transform.position - m_PreviousPosition;
         float rayLength = direction.magnitude;
         RaycastHit hit;
-        var detected = Physics.Raycast(m_PreviousPosition, direction, out hit, rayLength, DontGoThroughLayerMask.value);
+        var detected = Physics.Raycast(m_PreviousPosition, direction, out hit, rayLength, DontGoThroughLayerMask.value, QueryTriggerInteraction.Ignore);
         if (detected == true && hit.collider.isTrigger == false)
         {
             // Stops half the smallest bounds size short of the hit. Size (4, 2, 10) stops 1 unit

@@ -84,14 +84,14 @@ public class FighterCenterControlSystem : MonoBehaviour
         var pitchInput = m_FighterInputSystem.PitchInput;
         var rollInput = m_FighterInputSystem.RollInput;
 
-        // These are running sums, never reset. The value passed on is the total mouse travel so
-        // far and does not fall back to zero when the mouse stops.
-        mouseX_Axis += Input.GetAxis("Mouse X");
-        mouseY_Axis += Input.GetAxis("Mouse Y");
+        // The mouse travel so far, held within full deflection, adds to the chosen source's pitch
+        // and roll and does not fall back to zero when the mouse stops.
+        mouseX_Axis = Mathf.Clamp(mouseX_Axis + Input.GetAxis("Mouse X"), -1f, 1f);
+        mouseY_Axis = Mathf.Clamp(mouseY_Axis + Input.GetAxis("Mouse Y"), -1f, 1f);
 
-        m_FighterFlightSystem.FlightSystemInterface(speedControlInput, yawInput, mouseY_Axis, mouseX_Axis);
+        m_FighterFlightSystem.FlightSystemInterface(speedControlInput, yawInput, pitchInput + mouseY_Axis, rollInput + mouseX_Axis);
 
-        m_FighterAnimationSystem.WingAnimationInterface(speedControlInput, yawInput, mouseY_Axis, mouseX_Axis);
+        m_FighterAnimationSystem.WingAnimationInterface(speedControlInput, yawInput, pitchInput + mouseY_Axis, rollInput + mouseX_Axis);
     }
     /// <summary>
     /// Only disables the components. Event subscriptions stay in place.

@@ -92,7 +92,7 @@ public class FighterHardwareInputSystem : FighterBaseInputSystem
         {
             hardwareAxis.positiveButtonIsDown = true;
         }
-        else if (Input.GetKeyUp(hardwareAxis.positiveButton))
+        else if (!Input.GetKey(hardwareAxis.positiveButton))
         {
             hardwareAxis.positiveButtonIsDown = false;
         }
@@ -100,7 +100,7 @@ public class FighterHardwareInputSystem : FighterBaseInputSystem
         {
             hardwareAxis.negativeButtonIsDown = true;
         }
-        else if (Input.GetKeyUp(hardwareAxis.negativeButton))
+        else if (!Input.GetKey(hardwareAxis.negativeButton))
         {
             hardwareAxis.negativeButtonIsDown = false;
         }

@@ -243,7 +243,7 @@ public partial class FighterMachineGunSystem : MonoBehaviour
     public void FireGun(bool fire)
     {
         // 若开火，则执行开火逻辑
-        if (fire && !m_IfOverHeat && Time.timeScale == 1f)
+        if (fire && !m_IfOverHeat && Time.timeScale == 1f && m_BulletCurrentNum > 0)
         {
             // 开火判定，按射击频率开火
             if (Time.time - m_OpenFireTimer >= m_FireTimeInterval && m_BulletCurrentNum > 0)

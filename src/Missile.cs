@@ -78,6 +78,7 @@ public class Missile : PoolItem
     public Transform collisionDetectPoint;                                          //  导弹碰撞检测点(不设置则使用导弹中心点)
     public Transform attachPoint;                                                   //  挂载点(不设置则使用导弹中心点)
     private GameObject m_Owner = null;                                              //  持有弹药的飞机
+    private LayerMask m_CollisionDetectLayer;
     private Rigidbody m_Rigidbody = null;                                           //  刚体组件
     private bool m_IsLaunched = false;                                              //  是否已经发射
     private float m_LaunchTime = 0.0f;                                              //  发射时间(也即脱离挂点时间)
@@ -97,8 +98,8 @@ public class Missile : PoolItem
     /// </summary>
     const float MINIMUM_GUIDE_SPEED = 1f;                                           //  导弹导引的速度
     /// <summary>
-    /// A hit and a timeout can both fire in the same Update. The lock makes the layer restore and
-    /// Recycle run once, and a second pass would also read m_Owner after it was set to null.
+    /// A hit and a timeout can both fire in the same Update. The lock makes the mask restore and
+    /// Recycle run once.
     /// </summary>
     private bool m_DestroyLock = false;                                             //  导弹销毁锁:用于锁住导弹多次销毁的问题
 
@@ -145,6 +146,8 @@ public class Missile : PoolItem
     private void Awake()
     {
         m_Rigidbody = GetComponent<Rigidbody>();
+        // The configured mask, which MissileDestroy and ResetCollisionDetectLayer put back.
+        m_CollisionDetectLayer = collisionDetectLayer;
         #region  设置发射音效
         if (fireClip != null)
         {
@@ -254,17 +257,17 @@ public class Missile : PoolItem
     {
         m_Owner = owner;
         // Clears the owner's layer bit so the ray never hits the launching aircraft. For example,
-        // owner layer 9 clears bit 512. The bit must be set again before reuse, because the mask
-        // survives pooling.
+        // owner layer 9 clears bit 512. The configured mask must be put back before reuse, because
+        // the mask survives pooling.
         collisionDetectLayer &= ~(1 << m_Owner.layer);                              //  设置碰撞检测时不检查导弹持有者
         collisionDetectLayer &= ~(1 << gameObject.layer);                           //  设置碰撞检测时不检查导弹本身
         transform.SetParent(parent);
-        // Shifts the missile by the negated attach-point offset so the attach point, rather than
-        // the pivot, meets the parent.
+        // Places the missile by the inverse of the attach point's local pose so the attach point,
+        // rather than the pivot, meets the parent.
         if (attachPoint != null)                                                    //  按挂载点的相反偏移放置导弹
         {
-            transform.localPosition = -attachPoint.localPosition;
-            transform.localEulerAngles = -attachPoint.localEulerAngles;
+            transform.localRotation = Quaternion.Inverse(attachPoint.localRotation);
+            transform.localPosition = transform.localRotation * -attachPoint.localPosition;
         }
         m_Rigidbody.useGravity = false;                                             //  挂载后的导弹不受任何物理的影响
         m_Rigidbody.isKinematic = true;                                             //  挂载后的导弹设置为运动刚体
@@ -293,9 +296,7 @@ public class Missile : PoolItem
 
     public void ResetCollisionDetectLayer()                                         //  当导弹重置时进行碰撞检测图层重置
     {
-        // Needs m_Owner, so it only works before MissileDestroy clears the owner.
-        collisionDetectLayer |= 1 << m_Owner.layer;                                     //  导弹碰撞图层因为相对于每一架不同飞机更改蛙反，需要重设
-        collisionDetectLayer |= 1 << gameObject.layer;
+        collisionDetectLayer = m_CollisionDetectLayer;                                  //  导弹碰撞图层因为相对于每一架不同飞机更改蛙反，需要重设
     }
 
     #endregion
@@ -335,11 +336,13 @@ public class Missile : PoolItem
         else
         {                                                                       //  那其他情况，都关闭导弹追踪系统
             m_AttackTargetTracking = false;
+            m_AttackTargetPreviousPosition = m_AttackTarget.transform.position;
             return;
         }
 
         if (m_AttackTargetTracking == false)                                    //  如果没有打开导弹追踪系统，那么直接退出导弹导引系统
         {
+            m_AttackTargetPreviousPosition = m_AttackTarget.transform.position;
             return;
         }
 
@@ -366,7 +369,7 @@ public class Missile : PoolItem
         m_AttackTargetNormalizedDirection = Vector3.RotateTowards(m_AttackTargetNormalizedDirection, interceptPoint.normalized, sightViewAngle * Mathf.Deg2Rad * 0.9f /*这里乘以倍数放在溢出角度范围，导弹追踪范围最多180度*/, 0f);
         m_GuidedRotation = Quaternion.LookRotation(m_AttackTargetNormalizedDirection, transform.up);                        //  根据得到的目标方向，得到指向目标位置的导弹下一帧朝向
         // Stored for the next step's one-step velocity estimate, which divides by the fixed step
-        // because this runs in FixedUpdate. Only lead guidance updates it.
+        // because this runs in FixedUpdate. Steps without tracking update it too.
         m_AttackTargetPreviousPosition = m_AttackTarget.transform.position;
         #endregion
 
@@ -559,9 +562,8 @@ public class Missile : PoolItem
             return;
         m_DestroyLock = true;
         
-        // Restores the bits cleared in Load. This must run before m_Owner is cleared.
-        collisionDetectLayer |= 1 << m_Owner.layer;                                 //  碰撞检测重置
-        collisionDetectLayer |= 1 << gameObject.layer;
+        // Restores the configured mask that Load narrowed.
+        collisionDetectLayer = m_CollisionDetectLayer;                              //  碰撞检测重置
         m_Owner = null;
         gameObject.tag = tagWhenLoaded;                                             //  导弹标签重置
         TrailEffectDetach();                                                        //  分离导弹拖尾效果

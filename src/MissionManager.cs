@@ -248,9 +248,9 @@ public class MissionManager : MonoBehaviour
                 // type audio
                 if (m_TypeAudioSource != null)
                 {
-                    if (m_TypeAudioSource.isPlaying == false)
+                    if (m_TypeAudioSource.isPlaying == true)
                     {
-                        m_TypeAudioSource.Play();
+                        m_TypeAudioSource.Stop();
                     }
                 }
 

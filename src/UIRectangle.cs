@@ -29,9 +29,9 @@ public class UIRectangle : MaskableGraphic
         // Corners are mirrored through the pivot by sign. Example: a 100 x 50 rect with pivot
         // (0.5, 0.5) and thickness 2 gives outer corners (±50, ±25) and inner corners (±48, ±23).
         float outerWidth = -rectTransform.pivot.x * rectTransform.rect.width;
-        float outerHeight = -rectTransform.pivot.x * rectTransform.rect.height;
+        float outerHeight = -rectTransform.pivot.y * rectTransform.rect.height;
         float innerWidth = -rectTransform.pivot.x * rectTransform.rect.width + thickness;
-        float innerHeight = -rectTransform.pivot.x * rectTransform.rect.height + thickness;
+        float innerHeight = -rectTransform.pivot.y * rectTransform.rect.height + thickness;
 
         Vector2 prevOuterPos = new Vector2(outerWidth, outerHeight);
         Vector2 prevInnerPos = new Vector2(innerWidth, innerHeight);

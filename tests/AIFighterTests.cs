@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -66,6 +67,19 @@ public class AIStateMachineTests
         Assert.True(jet.IsInPool);
         Assert.Equal("AIFighterDieState", jet.FiniteStateMachine.OutputCurrentStateName());
         Assert.Contains(Battle.Active<Effect>(), e => e.name == "Explosion");
+
+        AIFighterCenterControlSystem other = battle.Enemy(new Vector3(0f, 0f, 3000f), frozen: true);
+        AIFighterPatrolState patrol = new AIFighterPatrolState(other);
+        other.AIFighterSpawner = null;
+        patrol.OnEnter();
+        other.patrolMode = AIPatrolMode.InValidBattleArea;
+        other.environmentAreaSettings = null;
+        patrol.OnEnter();
+        other.environmentAreaSettings = battle.Scene.Environment;
+        battle.Scene.Environment.transform.position = new Vector3(60000f, 0f, 0f);
+        patrol.OnEnter();
+        Vector3 target = (Vector3)typeof(AIFighterPatrolState).GetField("m_TargetPosition", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(patrol);
+        Assert.True(Mathf.Abs(target.x - 60000f) <= 6000f, "the edge point lies around the moved area");
     }
 
     [Fact]

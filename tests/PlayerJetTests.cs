@@ -28,6 +28,10 @@ public class PlayerJetTests
         Assert.True(jet.forward.y > 0.1f, "mouse up raises the nose");
         battle.Do("mouse 0.5 -0.5", "run 0.5");
         Assert.True(jet.right.y < -0.1f, "mouse right banks right");
+        battle.Do("mouse 3 0", "run 0.1", "mouse -1 0", "run 0.1");
+        Vector3 right = jet.right;
+        battle.Do("run 0.3");
+        Assert.True(Vector3.Angle(right, jet.right) < 1f, "mouse travel back past full deflection levels the stick");
     }
 }
 
@@ -47,6 +51,7 @@ public class TouchFlightTests
         battle.Do("drag stick 0 100", "down dynamicstick", "drag dynamicstick -50 50", "run 1");
         Assert.True(battle.Scene.Flight.CurrentFlightSpeed > cruise, "the stick opens the throttle");
         Assert.True(touch.PitchInput > 0.4f && touch.RollInput < -0.4f);
+        Assert.True(battle.Player.transform.forward.y > 0.1f, "the dynamic stick raises the nose");
 
         battle.Do("down gun", "run 0.5", "up gun");
         Assert.NotEqual("1000", battle.Scene.MachineGun.machineGunHUDInfo.bulletNumText.text);

@@ -277,6 +277,10 @@ public class InputRuleTests
         float roll = keys.RollInput;
         battle.Do("run 0.5");
         Assert.Equal(roll, keys.RollInput);
+        battle.Do("release L", "run 0.1");
+        keys.ActiveHardwareInput(true);
+        battle.Do("run 0.5");
+        Assert.Equal(0f, keys.RollInput);
 
         FighterMobileInputSystem touch = battle.Player.GetComponent<FighterMobileInputSystem>();
         Assert.False(touch.mobileInputPanel.gameObject.activeSelf);

@@ -68,6 +68,10 @@ public class DontGoThroughThingsTests
         using Battle battle = new Battle();
         Transform jet = battle.Player.transform;
         battle.Scene.Flight.enabled = false;
+        GameObject cloud = new GameObject("Cloud");
+        cloud.layer = BattleScene.GroundLayer;
+        cloud.transform.position = new Vector3(100f, 10f, 0f);
+        cloud.AddComponent<BoxCollider>().isTrigger = true;
         jet.position = new Vector3(100f, 30f, 0f);
         battle.Run(Program.FrameTime);
         jet.position = new Vector3(100f, -60f, 0f);
