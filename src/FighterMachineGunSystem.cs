@@ -246,7 +246,7 @@ public partial class FighterMachineGunSystem : MonoBehaviour
         if (fire && !m_IfOverHeat && Time.timeScale == 1f && m_BulletCurrentNum > 0)
         {
             // 开火判定，按射击频率开火
-            if (Time.time - m_OpenFireTimer >= m_FireTimeInterval && m_BulletCurrentNum > 0)
+            if (Time.time - m_OpenFireTimer >= m_FireTimeInterval)
             {
                 // 更新 射击计时器
                 m_OpenFireTimer = Time.time;
