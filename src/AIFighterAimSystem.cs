@@ -94,15 +94,15 @@ public class AIFighterAimSystem : MonoBehaviour
         for (int i = 0; i < attackTargetTagArray.Length; i++)
         {
             var attackTargetArray = GameObject.FindGameObjectsWithTag(attackTargetTagArray[i]);
-            for (int childNum = 0; childNum < attackTargetArray.Length; childNum++)
+            for (int targetIndex = 0; targetIndex < attackTargetArray.Length; targetIndex++)
             {
-                if (attackTargetArray[childNum] == this.gameObject)
+                if (attackTargetArray[targetIndex] == this.gameObject)
                 {
                     continue;
                 }
-                if (Vector3.Angle(attackTargetArray[childNum].transform.position - aimSystemTransform.position, aimSystemTransform.forward) <= m_HalfFieldOfView && Vector3.Distance(attackTargetArray[childNum].transform.position, aimSystemTransform.position) <= sightViewDistance)
+                if (Vector3.Angle(attackTargetArray[targetIndex].transform.position - aimSystemTransform.position, aimSystemTransform.forward) <= m_HalfFieldOfView && Vector3.Distance(attackTargetArray[targetIndex].transform.position, aimSystemTransform.position) <= sightViewDistance)
                 {
-                    m_AttackTargetInSightViewList.Add(attackTargetArray[childNum]);
+                    m_AttackTargetInSightViewList.Add(attackTargetArray[targetIndex]);
                 }
             }
         }

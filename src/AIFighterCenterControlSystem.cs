@@ -101,13 +101,13 @@ public class AIFighterCenterControlSystem : PoolItem
     /// mode as the current machine only restarts it. A different mode discards the old machine and
     /// builds a new one.
     /// </summary>
-    public void ResetDifficultyMode(AIDifficultyMode AIDifficultyMode)
+    public void ResetDifficultyMode(AIDifficultyMode aiDifficultyMode)
     {
-        difficultyMode = AIDifficultyMode;
+        difficultyMode = aiDifficultyMode;
 
         if (m_HasBeenInit)
         {
-            if (m_Previous_DifficultyMode == AIDifficultyMode)
+            if (m_Previous_DifficultyMode == aiDifficultyMode)
             {
                 FiniteStateMachine.OnRestart();
             }

@@ -329,16 +329,16 @@ public class AIFighterSpawner : MonoBehaviour
     /// </summary>
     public string GetAIFighterConfigurationRelativePath(AIFighterTypeInfo aiFighterTypeInfo)
     {
-        string aiFighrerFaction = string.Empty;
+        string aiFighterFaction = string.Empty;
         string aiFighterCountry = string.Empty;
         string aiFighterPrefab = string.Empty;
         if (faction == AIFaction.Ally)
         {
-            aiFighrerFaction = m_AllyFaction;
+            aiFighterFaction = m_AllyFaction;
         }
         else
         {
-            aiFighrerFaction = m_EnemyFaction;
+            aiFighterFaction = m_EnemyFaction;
         }
         
         if(aiFighterTypeInfo.AIFighterCountry == AIFighterCountry.USA)
@@ -466,7 +466,7 @@ public class AIFighterSpawner : MonoBehaviour
         }
 
         string path = string.Empty;
-        path = string.Format("{0}/{1}/{2}/{3}",m_Prefab_Base_Path, aiFighrerFaction, aiFighterCountry, aiFighterPrefab);
+        path = string.Format("{0}/{1}/{2}/{3}",m_Prefab_Base_Path, aiFighterFaction, aiFighterCountry, aiFighterPrefab);
         return path;
     }
 

@@ -273,11 +273,11 @@ public partial class FighterMachineGunSystem : MonoBehaviour
 
 
                 // 实例化子弹
-                GameObject bulletPrefab = m_BulletPool.SpawnGameObjectPoolItem(pos, rotation);
+                GameObject bullet = m_BulletPool.SpawnGameObjectPoolItem(pos, rotation);
 
 
                 // 调用子弹的开火函数
-                bulletPrefab.GetComponent<Bullet>().OpenFire(gameObject, m_FighterCurrentVelocity);
+                bullet.GetComponent<Bullet>().OpenFire(gameObject, m_FighterCurrentVelocity);
 
 
                 // 每发一个子弹,子弹数量 -1

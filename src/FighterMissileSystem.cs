@@ -423,13 +423,13 @@ public class FighterMissileSystem : MonoBehaviour
             }
         }
 
-        GameObject max2DistanceTarget = null;
+        GameObject maxDistanceTarget = null;
         if (m_TargetInAttackViewList.Count != 0)
         {
             // Re-wrapped because the attack list may be shorter than last frame.
             multiTargetStateInfo.selectTargetStartIndex = multiTargetStateInfo.selectTargetStartIndex % m_TargetInAttackViewList.Count;
             int index = multiTargetStateInfo.selectTargetStartIndex;
-            float max2Distance = 0;
+            float maxDistance = 0;
             // Fills one entry per slot, starting at the chosen start index and wrapping. With 3
             // targets, 6 slots and start 1, the order is 1,2,0,1,2,0, so one target can fill
             // several slots.
@@ -443,10 +443,10 @@ public class FighterMissileSystem : MonoBehaviour
                 // transform.
                 float distance = DistanceOnXZPlane(transform.position, target.transform.position);
                 // Uses >=, so on a tie the later target in the slot order is reported.
-                if (distance >= max2Distance)
+                if (distance >= maxDistance)
                 {
-                    max2Distance = distance;
-                    max2DistanceTarget = target;
+                    maxDistance = distance;
+                    maxDistanceTarget = target;
                 }
             }
         }
@@ -481,7 +481,7 @@ public class FighterMissileSystem : MonoBehaviour
         }
 
         // Reports the farthest chosen target, or null when none is in attack range.
-        SafeEvent.Invoke<GameObject>(AttackTargetEvent, max2DistanceTarget);
+        SafeEvent.Invoke<GameObject>(AttackTargetEvent, maxDistanceTarget);
     }
 
     private void UnLockMultiTarget()

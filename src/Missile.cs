@@ -314,17 +314,17 @@ public class Missile : PoolItem
             m_AttackTargetTracking = false;
             return;
         }
-        Vector3 m_AttackTargetNormalizedDirection;                                              //  被攻击者朝向
-        float m_AttackTargetAngle;
-        float m_AttackTargetDistance;
-        m_AttackTargetNormalizedDirection = (m_AttackTarget.transform.position - transform.position).normalized;
-        m_AttackTargetAngle = Mathf.Abs(Vector3.Angle(transform.forward, m_AttackTargetNormalizedDirection));
-        m_AttackTargetDistance = Vector3.Distance(m_AttackTarget.transform.position, transform.position);
+        Vector3 attackTargetNormalizedDirection;                                              //  被攻击者朝向
+        float attackTargetAngle;
+        float attackTargetDistance;
+        attackTargetNormalizedDirection = (m_AttackTarget.transform.position - transform.position).normalized;
+        attackTargetAngle = Mathf.Abs(Vector3.Angle(transform.forward, attackTargetNormalizedDirection));
+        attackTargetDistance = Vector3.Distance(m_AttackTarget.transform.position, transform.position);
 
         // The delay is measured from ignition, not from launch.
         if (Time.time - m_ActivateTime > trackDelay)                            //  如果导弹激活时间大于导引头追踪延迟时间，并且导弹离攻击目标的夹角小于导弹的追踪夹角，并且导弹离攻击目标在导弹的视线范围之内
         {
-            if (m_AttackTargetAngle < sightViewAngle && m_AttackTargetDistance < sightDistance)
+            if (attackTargetAngle < sightViewAngle && attackTargetDistance < sightDistance)
             {
                 m_AttackTargetTracking = true;                                  //  打开导弹锁定跟踪系统
             }
@@ -351,7 +351,7 @@ public class Missile : PoolItem
         if (guidanceType == GuidanceType.Pursuit)                                   //  使用追踪方式计算
         {
             // Pursuit aims at where the target is now. The missile's own up keeps the roll stable.
-            m_GuidedRotation = Quaternion.LookRotation(m_AttackTargetNormalizedDirection, transform.up);
+            m_GuidedRotation = Quaternion.LookRotation(attackTargetNormalizedDirection, transform.up);
             return;     // If missile with pursuit guidance type, finish method here. 
         }
 
@@ -362,12 +362,12 @@ public class Missile : PoolItem
         // speed 215 it is min(245, 230) = 230.
         var missileVelocityEstimated = Mathf.Min((m_LaunchSpeed + acceleration * motorLifetime), m_MissileSpeed + acceleration * (Time.time - m_ActivateTime));   //  估计导弹速度
         // Distance 2000 at 230 gives about 8.7 s of lead.
-        var interceptTime = m_AttackTargetDistance / Mathf.Max(missileVelocityEstimated, MINIMUM_GUIDE_SPEED);              //  使用导弹的估计速度，估计击中目标时间
+        var interceptTime = attackTargetDistance / Mathf.Max(missileVelocityEstimated, MINIMUM_GUIDE_SPEED);              //  使用导弹的估计速度，估计击中目标时间
         var interceptPoint = m_AttackTarget.transform.position + (targetVelocityEstimated * interceptTime) - transform.position;        //  估计导弹需要击中目标的方向
         // Keeps the lead direction within 0.9 × sightViewAngle of the line of sight, 108 degrees
         // by default. A max magnitude change of 0 keeps it unit length.
-        m_AttackTargetNormalizedDirection = Vector3.RotateTowards(m_AttackTargetNormalizedDirection, interceptPoint.normalized, sightViewAngle * Mathf.Deg2Rad * 0.9f /*这里乘以倍数放在溢出角度范围，导弹追踪范围最多180度*/, 0f);
-        m_GuidedRotation = Quaternion.LookRotation(m_AttackTargetNormalizedDirection, transform.up);                        //  根据得到的目标方向，得到指向目标位置的导弹下一帧朝向
+        attackTargetNormalizedDirection = Vector3.RotateTowards(attackTargetNormalizedDirection, interceptPoint.normalized, sightViewAngle * Mathf.Deg2Rad * 0.9f /*这里乘以倍数放在溢出角度范围，导弹追踪范围最多180度*/, 0f);
+        m_GuidedRotation = Quaternion.LookRotation(attackTargetNormalizedDirection, transform.up);                        //  根据得到的目标方向，得到指向目标位置的导弹下一帧朝向
         // Stored for the next step's one-step velocity estimate, which divides by the fixed step
         // because this runs in FixedUpdate. Steps without tracking update it too.
         m_AttackTargetPreviousPosition = m_AttackTarget.transform.position;

@@ -271,15 +271,15 @@ public class UIGrid : MaskableGraphic
                     // Segment is a struct and the list indexer returns a copy, so each change is
                     // made on a local and written back. Both segments take the same two points,
                     // leaving no gap.
-                    Segment m_segment = m_Segments[i];
-                    m_segment.UIVertex2.position = miterPointA;
-                    m_segment.UIVertex3.position = miterPointB;
-                    m_Segments[i] = m_segment;
+                    Segment currentSegment = m_Segments[i];
+                    currentSegment.UIVertex2.position = miterPointA;
+                    currentSegment.UIVertex3.position = miterPointB;
+                    m_Segments[i] = currentSegment;
 
-                    Segment m_NextSegment = m_Segments[i + 1];
-                    m_NextSegment.UIVertex0.position = miterPointB;
-                    m_NextSegment.UIVertex1.position = miterPointA;
-                    m_Segments[i + 1] = m_NextSegment;
+                    Segment nextSegment = m_Segments[i + 1];
+                    nextSegment.UIVertex0.position = miterPointB;
+                    nextSegment.UIVertex1.position = miterPointA;
+                    m_Segments[i + 1] = nextSegment;
                 }
                 else
                 {
@@ -287,23 +287,23 @@ public class UIGrid : MaskableGraphic
                     {
                         if (sign < 0)
                         {
-                            Segment m_segment = m_Segments[i];
-                            m_segment.UIVertex2.position = miterPointA;
-                            m_Segments[i] = m_segment;
+                            Segment currentSegment = m_Segments[i];
+                            currentSegment.UIVertex2.position = miterPointA;
+                            m_Segments[i] = currentSegment;
 
-                            Segment m_NextSegment = m_Segments[i + 1];
-                            m_NextSegment.UIVertex1.position = miterPointA;
-                            m_Segments[i + 1] = m_NextSegment;
+                            Segment nextSegment = m_Segments[i + 1];
+                            nextSegment.UIVertex1.position = miterPointA;
+                            m_Segments[i + 1] = nextSegment;
                         }
                         else
                         {
-                            Segment m_segment = m_Segments[i];
-                            m_segment.UIVertex3.position = miterPointB;
-                            m_Segments[i] = m_segment;
+                            Segment currentSegment = m_Segments[i];
+                            currentSegment.UIVertex3.position = miterPointB;
+                            m_Segments[i] = currentSegment;
 
-                            Segment m_NextSegment = m_Segments[i + 1];
-                            m_NextSegment.UIVertex0.position = miterPointB;
-                            m_Segments[i + 1] = m_NextSegment;
+                            Segment nextSegment = m_Segments[i + 1];
+                            nextSegment.UIVertex0.position = miterPointB;
+                            m_Segments[i + 1] = nextSegment;
                         }
                     }
                     // When the miter is rejected, a quad bridges segment i's end corners to

@@ -36,32 +36,32 @@ public class UIRectangle : MaskableGraphic
         Vector2 prevOuterPos = new Vector2(outerWidth, outerHeight);
         Vector2 prevInnerPos = new Vector2(innerWidth, innerHeight);
 
-        Vector2 flag;
+        Vector2 cornerSign;
 
         //If the direction is counterclockwise
-        flag = new Vector2(-1, 1);
+        cornerSign = new Vector2(-1, 1);
         // Each call starts from the previous call's end corners, so the calls must go around the
         // frame in order: bottom, right, top, then left back to the start.
         CreateTriangle(vertexHelper,
             outerWidth, outerHeight, innerWidth, innerHeight,
             ref prevOuterPos, ref prevInnerPos,
-            flag);
-        flag = new Vector2(-1, -1);
+            cornerSign);
+        cornerSign = new Vector2(-1, -1);
         CreateTriangle(vertexHelper,
             outerWidth, outerHeight, innerWidth, innerHeight,
             ref prevOuterPos, ref prevInnerPos,
-            flag);
-        flag = new Vector2(1, -1);
+            cornerSign);
+        cornerSign = new Vector2(1, -1);
         CreateTriangle(vertexHelper,
             outerWidth, outerHeight, innerWidth, innerHeight,
             ref prevOuterPos, ref prevInnerPos,
-            flag);
+            cornerSign);
 
-        flag = new Vector2(1, 1);
+        cornerSign = new Vector2(1, 1);
         CreateTriangle(vertexHelper,
             outerWidth, outerHeight, innerWidth, innerHeight,
             ref prevOuterPos, ref prevInnerPos,
-            flag);
+            cornerSign);
     }
 
     /// <summary>
@@ -72,13 +72,13 @@ public class UIRectangle : MaskableGraphic
         (VertexHelper vertexHelper,
         float outerWidth, float outerHeight, float innerWidth, float innerHeight,
         ref Vector2 prevOuterPos, ref Vector2 prevInnerPos,
-        Vector2 flag)
+        Vector2 cornerSign)
     {
         //outerPos
         m_VertPositions[0] = prevOuterPos;
-        m_VertPositions[1] = new Vector2(outerWidth * flag.x, outerHeight * flag.y);
+        m_VertPositions[1] = new Vector2(outerWidth * cornerSign.x, outerHeight * cornerSign.y);
         //innerPos
-        m_VertPositions[2] = new Vector2(innerWidth * flag.x, innerHeight * flag.y);
+        m_VertPositions[2] = new Vector2(innerWidth * cornerSign.x, innerHeight * cornerSign.y);
         m_VertPositions[3] = prevInnerPos;
 
         for (int vertIndex = 0; vertIndex < 4; vertIndex++)
