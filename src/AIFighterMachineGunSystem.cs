@@ -131,10 +131,9 @@ public class AIFighterMachineGunSystem : MonoBehaviour
         m_IfOverHeat = false;
         m_OpenFirePointIndex = 0;
         //计算开火周期
-        var fps = (float)openFireFPS;
         // openFireFPS 25 gives a 0.04 s interval. A value of 0 gives an infinite interval, so the
         // gun never fires.
-        m_FireTimeInterval = 1f / fps;
+        m_FireTimeInterval = 1f / openFireFPS;
 
         //初始化机体速度相关的变量
         m_FighterPreviousFramePos = transform.position;

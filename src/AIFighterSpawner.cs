@@ -465,9 +465,7 @@ public class AIFighterSpawner : MonoBehaviour
             }
         }
 
-        string path = string.Empty;
-        path = string.Format("{0}/{1}/{2}/{3}",m_Prefab_Base_Path, aiFighterFaction, aiFighterCountry, aiFighterPrefab);
-        return path;
+        return string.Format("{0}/{1}/{2}/{3}",m_Prefab_Base_Path, aiFighterFaction, aiFighterCountry, aiFighterPrefab);
     }
 
     /// <summary>
@@ -486,10 +484,9 @@ public class AIFighterSpawner : MonoBehaviour
         Vector3 position = Vector3.Normalize(new Vector3(x, y, z));
 
         radius = UnityEngine.Random.Range(0, radius);
-        Vector3 position2 = position * radius;
 
         // The matrix applies the spawner's rotation and scale. With radius 100 and scale 2, points
         // reach 200 world units out.
-        return localToWorldMatrix.MultiplyPoint(position2);
+        return localToWorldMatrix.MultiplyPoint(position * radius);
     }
 }

@@ -64,11 +64,7 @@ public class EnvironmentAreaSettings : MonoBehaviour
         if (active == false)
             return;
         // Sets position to zero on all axes, with identity rotation and unit scale.
-        Vector3 position = transform.position;
-        position.x = 0f;
-        position.y = 0f;
-        position.z = 0f;
-        transform.position = position;
+        transform.position = Vector3.zero;
 
         transform.rotation = Quaternion.identity;
         transform.localScale = Vector3.one;

@@ -31,8 +31,7 @@ public abstract class FighterAnimationSystem : MonoBehaviour
     {
         // The parameter name carries the index: index 2 reads "IsLaunchGeneralMissile2".
         string parameterName = string.Format("IsLaunchGeneralMissile{0}", index);
-        bool isActiveAnim = m_Animator.GetBool(parameterName);
-        return isActiveAnim;
+        return m_Animator.GetBool(parameterName);
     }
 
     public void LaunchGeneralMissile_Animation(int index)

@@ -203,10 +203,9 @@ public partial class FighterMachineGunSystem : MonoBehaviour
         }
 
         // 计算开火频率，通过 帧率 计算 间隔时间。
-        float bulletOpenFireFPS = openFireFPS;
-        // openFireFPS is converted to float first so 1/25 gives 0.04 s instead of integer zero.
-        // Only one bullet can leave per FireGun call, so frame rate also caps the fire rate.
-        m_FireTimeInterval = 1 / bulletOpenFireFPS;
+        // The float 1f makes 1/25 give 0.04 s instead of integer zero. Only one bullet can leave
+        // per FireGun call, so frame rate also caps the fire rate.
+        m_FireTimeInterval = 1f / openFireFPS;
 
 
         // Seeding the previous position keeps the first velocity sample from measuring a jump from

@@ -872,9 +872,7 @@ public class FighterMissileSystem : MonoBehaviour
         Vector2 desPos2;
         RectTransformUtility.ScreenPointToLocalPointInRectangle(m_AimSystemHUDInfo.UIPanel, screenPos1, m_AimSystemHUDInfo.UICamera, out desPos1);
         RectTransformUtility.ScreenPointToLocalPointInRectangle(m_AimSystemHUDInfo.UIPanel, screenPos2, m_AimSystemHUDInfo.UICamera, out desPos2);
-        float myFloat = desPos1.x;
-        float targetFloat = desPos2.x;
-        return myFloat.CompareTo(targetFloat);
+        return desPos1.x.CompareTo(desPos2.x);
     }
 
     private void PlayTargetLockedSound(bool value)

@@ -547,8 +547,7 @@ public class Missile : PoolItem
             // The self-destruct effect plays only on timeout, never on a hit.
             if (playSelfDestructEffect == true)
             {
-                SelfDestructEffectInfo effectInfo = selfDestructEffectInfo;
-                effectInfo.effectPool.SpawnGameObjectPoolItem(transform.position, transform.rotation);
+                selfDestructEffectInfo.effectPool.SpawnGameObjectPoolItem(transform.position, transform.rotation);
             }
             MissileDestroy();
         }

@@ -83,7 +83,7 @@ public class MissionManager : MonoBehaviour
     {
         Time.timeScale = 0;
         // Find a list of all loaded audio sources in scene.
-        AudioSource[] audioSources = FindObjectsOfType(typeof(AudioSource)) as AudioSource[];
+        AudioSource[] audioSources = FindObjectsOfType<AudioSource>();
         // Loop through the audio array, and pause any audio sources that are playing.
         foreach (AudioSource audioS in audioSources)
         {
@@ -98,7 +98,7 @@ public class MissionManager : MonoBehaviour
     {
         Time.timeScale = 1;
         // Find a list of all loaded audio sources in scene.
-        AudioSource[] audioSources = FindObjectsOfType(typeof(AudioSource)) as AudioSource[];
+        AudioSource[] audioSources = FindObjectsOfType<AudioSource>();
         // Loop through the audio array, and resume any paused audio sources.
         foreach (AudioSource audioS in audioSources)
         {

@@ -43,16 +43,6 @@ namespace UnityEngine
         {
             return Engine.ActiveComponents(typeof(T)).Cast<T>().ToArray();
         }
-
-        /// <summary>The returned array has the element type asked for.</summary>
-        public static Object[] FindObjectsOfType(Type type)
-        {
-            List<Component> found = Engine.ActiveComponents(type).ToList();
-            Array array = Array.CreateInstance(type, found.Count);
-            for (int i = 0; i < found.Count; i++)
-                array.SetValue(found[i], i);
-            return (Object[])array;
-        }
     }
 
     public sealed class GameObject : Object
