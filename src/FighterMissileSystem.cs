@@ -831,9 +831,9 @@ public class FighterMissileSystem : MonoBehaviour
         uiImage.color = spriteColor;
         // The UI item prefab must have a Text on child 0 for the type label and on child 1 for the
         // name.
-        Text texts = UIItemOnAimSystem.transform.GetChild(0).GetComponent<Text>();
-        texts.text = tgtType;
-        texts.color = tgtTypeColor;
+        Text typeLabelText = UIItemOnAimSystem.transform.GetChild(0).GetComponent<Text>();
+        typeLabelText.text = tgtType;
+        typeLabelText.color = tgtTypeColor;
         UIItemOnAimSystem.transform.GetChild(1).GetComponent<Text>().text = tgtName;
     }
 
